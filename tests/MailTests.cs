@@ -28,13 +28,14 @@ namespace MVCEHS.Tests
             Services.DefaultEmailBodyBuilder = null;
         }
 
-        MimeMessage[] Received(int count)
+        /// <summary>
+        /// Waits for the first mail, then a little longer, so that a second one would be seen too.
+        /// </summary>
+        MimeMessage ReceivedSingle()
         {
-            for (int i = 0; i < 100 && server.ReceivedEmailCount < count; i++) Thread.Sleep(100);
+            for (int i = 0; i < 100 && server.ReceivedEmailCount == 0; i++) Thread.Sleep(100);
             Thread.Sleep(300);
-            return server.ReceivedEmail
-                .Select(m => MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(m.Data))))
-                .ToArray();
+            return MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(server.ReceivedEmail.Single().Data)));
         }
 
         static void ThrowInAction(EmailUnexpectedErrorAttribute attribute, string message)
@@ -59,7 +60,7 @@ namespace MVCEHS.Tests
         {
             ThrowInAction(new EmailUnexpectedErrorAttribute { Subject = "Home failed" }, "Order 42 is missing");
 
-            var mail = Received(1).Single();
+            var mail = ReceivedSingle();
             Assert.Equal("Home failed", mail.Subject);
             Assert.Equal("app@example.com", mail.From.Mailboxes.Single().Address);
             Assert.Equal(new[] { "ops@example.com", "dev@example.com" }, Recipients(mail));
@@ -73,7 +74,7 @@ namespace MVCEHS.Tests
             var attribute = new EmailUnexpectedErrorAttribute { From = "site@example.com", To = "one@example.com", IsBodyHtml = false };
             ThrowInAction(attribute, "Plain report");
 
-            var mail = Received(1).Single();
+            var mail = ReceivedSingle();
             Assert.Equal("Application Error", mail.Subject);
             Assert.Equal("site@example.com", mail.From.Mailboxes.Single().Address);
             Assert.Equal(new[] { "one@example.com" }, Recipients(mail));
@@ -96,7 +97,7 @@ namespace MVCEHS.Tests
             sender.Send("app@example.com", ";lost@example.com", "Lost", "body", true, false);
             sender.Send("app@example.com", "one@example.com", "Sent", "body", true, false);
 
-            var mail = Received(1).Single();
+            var mail = ReceivedSingle();
             Assert.Equal("Sent", mail.Subject);
         }
 
