@@ -22,7 +22,10 @@ namespace MVCEHS
                 MailMessage message = new MailMessage(from, tos[0], subject, body);
                 for (int i = 1; i < tos.Length; i++)
                 {
-                    message.To.Add(tos[i]);
+                    if (!String.IsNullOrWhiteSpace(tos[i]))
+                    {
+                        message.To.Add(tos[i]);
+                    }
                 }
                 
                 if (isBodyHtml.HasValue && isBodyHtml.Value)
@@ -41,7 +44,13 @@ namespace MVCEHS
                 // Sends nothing when no SMTP host is configured.
                 if (!String.IsNullOrEmpty(client.Host))
                 {
+                    client.SendCompleted += (o, e) => { message.Dispose(); client.Dispose(); };
                     client.SendAsync(message, null);
+                }
+                else
+                {
+                    message.Dispose();
+                    client.Dispose();
                 }
             }
         }

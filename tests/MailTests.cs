@@ -91,14 +91,15 @@ namespace MVCEHS.Tests
         }
 
         [Fact]
-        public void Send_SkipsAnEmptyFirstRecipient()
+        public void Send_SkipsAnEmptyFirstRecipientAndEmptyEntriesAfterIt()
         {
             var sender = new DefaultEmailSender();
             sender.Send("app@example.com", ";lost@example.com", "Lost", "body", true, false);
-            sender.Send("app@example.com", "one@example.com", "Sent", "body", true, false);
+            sender.Send("app@example.com", "one@example.com;;two@example.com;", "Sent", "body", true, false);
 
             var mail = ReceivedSingle();
             Assert.Equal("Sent", mail.Subject);
+            Assert.Equal(new[] { "one@example.com", "two@example.com" }, Recipients(mail));
         }
 
         class RecordingSender : IEmailSender
