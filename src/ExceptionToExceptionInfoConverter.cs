@@ -78,16 +78,16 @@ namespace MVCEHS
             string lineText = Resources.Line_Text;
 
             StringBuilder sb = new StringBuilder();
-            for (int I = startLine; I <= endLine; I++)
+            for (int i = startLine; i <= endLine; i++)
             {
-                if (I == lineNumber)
+                if (i == lineNumber)
                 {
                     sb.Append("<font color=red>");
                 }
 
-                sb.AppendLine(String.Format("{0} {1}:{2}", lineText, I + 1, codeLines[I]));
+                sb.AppendLine(String.Format("{0} {1}:{2}", lineText, i + 1, codeLines[i]));
 
-                if (I == lineNumber)
+                if (i == lineNumber)
                 {
                     sb.Append("</font>");
                 }
