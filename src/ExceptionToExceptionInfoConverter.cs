@@ -100,14 +100,13 @@ namespace MVCEHS
         /// Keeps every digit after the last colon, so "...\Home.cs:line 42" gives 42; no colon or
         /// no digits gives 0.
         /// </summary>
-        private static Int32 GetLineNumber(String path)
+        private static Int32 GetLineNumber(String codeLine)
         {
-            int ciIndex = path.LastIndexOf(":");
-            if (ciIndex < 0) return 0;
-            var temp = path.Substring(ciIndex);
+            int colonIndex = codeLine.LastIndexOf(":");
+            if (colonIndex < 0) return 0;
             var lineNumber = String.Empty;
 
-            foreach (char character in temp.ToCharArray())
+            foreach (char character in codeLine.Substring(colonIndex))
             {
                 if (Char.IsNumber(character)) lineNumber += character;
             }
